@@ -9,7 +9,7 @@ using Newtonsoft.Json;
 class XMLFormatClass<T>
 {
     /// <summary>
-    /// method takes the web response and returns it as string, DataSet or XmlDocument
+    /// method takes the web response and returns it as Dictionary, string, DataSet or XmlDocument
     /// </summary>
     /// <param name="httpResponse"></param>
     /// <returns></returns>
@@ -20,7 +20,11 @@ class XMLFormatClass<T>
         Type type = typeof(T);
         string typeName = type.Name.ToUpper();
 
-        if (typeName.Equals("STRING"))
+        if (typeName.IndexOf("DICTIONARY") > -1)
+        {
+            return (T)getDictionaryObjectFromResponse(httpResponse);
+        }
+        else if (typeName.Equals("STRING"))
         {
             return (T)getResponseTextFromResponse(httpResponse);
 
