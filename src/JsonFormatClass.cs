@@ -97,7 +97,12 @@ class JsonFormatClass<T>
         string responseText = (String)getJsonFromResponse(httpResponse);
         // Wrapping gives one root named items, which XML needs; without it a bare array or several
         // top-level keys fail. Example: {"a":1} becomes {items:{"a":1}}, which gives
-        // <items><a>1</a></items>.
+        // <items><a>1</a></items>. A bare array is first wrapped as {item:[...]}, so that its entries
+        // become item elements under that root: [1,2] gives <items><item>1</item><item>2</item></items>.
+        if (responseText.TrimStart().StartsWith("["))
+        {
+            responseText = "{item:" + responseText + "}";
+        }
         responseText = "{items:" + responseText + "}";
         XmlDocument xdoc = (XmlDocument)JsonConvert.DeserializeXmlNode(responseText);
         return xdoc;

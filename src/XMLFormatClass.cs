@@ -215,8 +215,12 @@ class XMLFormatClass<T>
     {
         string responseText = (String)getJsonFromResponse(httpResponse);
         // Wrapping gives one root named items, which XML needs; a bare JSON array or several
-        // top-level keys would fail without it. Example: [1,2] becomes {items:[1,2]}, which gives
-        // two items elements.
+        // top-level keys would fail without it. A bare array is first wrapped as {item:[...]}, so
+        // [1,2] becomes {items:{item:[1,2]}}, which gives two item elements under items.
+        if (responseText.TrimStart().StartsWith("["))
+        {
+            responseText = "{item:" + responseText + "}";
+        }
         responseText = "{items:" + responseText + "}";
         // With no root name given, the single items property becomes the document element.
         XmlDocument xdoc = (XmlDocument)JsonConvert.DeserializeXmlNode(responseText);

@@ -4,6 +4,8 @@ using System.Data;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using System.Xml;
 using Xunit;
 
@@ -12,13 +14,18 @@ using Xunit;
 /// </summary>
 public class EMSClientTests
 {
-    private static EMSClient startClient(string format)
+    private static string freeBaseUrl()
     {
         TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
         int port = ((IPEndPoint)probe.LocalEndpoint).Port;
         probe.Stop();
-        string baseUrl = "http://localhost:" + port + "/ems/";
+        return "http://localhost:" + port + "/ems/";
+    }
+
+    private static EMSClient startClient(string format)
+    {
+        string baseUrl = freeBaseUrl();
         new EMSServer(baseUrl, "demo", "secret").Start();
         return new EMSClient(baseUrl, format);
     }
@@ -92,6 +99,29 @@ public class EMSClientTests
         string text = client.searchProducts<string>(token, "ink", "price", EMSSortOrder.asc);
         Assert.Equal(format == "json" ? "{\"products\":{\"product\":[{\"name\":\"Ink\",\"price\":5,\"productId\":2}]}}"
             : "<products><product><name>Ink</name><price>5</price><productId>2</productId></product></products>", text);
+    }
+
+    [Theory]
+    [InlineData("json")]
+    [InlineData("xml")]
+    public void searchReplyThatIsAJsonArrayGivesOneRowEach(string format)
+    {
+        // The stand-in never replies with a bare array, so a listener here answers the one call with one.
+        string baseUrl = freeBaseUrl();
+        HttpListener listener = new HttpListener();
+        listener.Prefixes.Add(baseUrl);
+        listener.Start();
+        Task.Run(() =>
+        {
+            HttpListenerResponse response = listener.GetContext().Response;
+            byte[] data = Encoding.UTF8.GetBytes("[{\"name\":\"Ink\"},{\"name\":\"Pen\"}]");
+            response.ContentType = "application/json";
+            response.OutputStream.Write(data, 0, data.Length);
+            response.Close();
+        });
+        DataSet found = new EMSClient(baseUrl, format).searchProducts<DataSet>(new EMSToken("s"), "", "name", EMSSortOrder.asc);
+        listener.Stop();
+        Assert.Equal(new[] { "Ink", "Pen" }, found.Tables["item"].Rows.Cast<DataRow>().Select(row => (string)row["name"]));
     }
 
     [Theory]
