@@ -133,7 +133,6 @@ class JsonFormatClass<T>
     }
     private string getJsonFromDataSet(T ds)
     {
-        JavaScriptSerializer js1 = new JavaScriptSerializer();
         DataSet ds1 = (DataSet)Convert.ChangeType(ds, typeof(T));
         XmlDocument xdoc = new System.Xml.XmlDocument();
         System.IO.StringWriter xmlSW = new System.IO.StringWriter();
@@ -152,7 +151,6 @@ class JsonFormatClass<T>
     }
     private string getJsonFromXML(T xmlDoc)
     {
-        JavaScriptSerializer js1 = new JavaScriptSerializer();
         // ChangeType to T returns the object unchanged here, so this is in effect a direct cast to
         // XmlDocument.
         XmlDocument xdoc = (XmlDocument)Convert.ChangeType(xmlDoc, typeof(T));

@@ -187,7 +187,6 @@ class XMLFormatClass<T>
     }
     private string getJsonFromDataSet(T ds)
     {
-        JavaScriptSerializer js1 = new JavaScriptSerializer();
         // ChangeType to T returns the object unchanged here, so this is in effect a direct cast to
         // DataSet.
         DataSet ds1 = (DataSet)Convert.ChangeType(ds, typeof(T));
@@ -206,7 +205,6 @@ class XMLFormatClass<T>
     }
     private string getJsonFromXML(T xmlDoc)
     {
-        JavaScriptSerializer js1 = new JavaScriptSerializer();
         XmlDocument xdoc = (XmlDocument)Convert.ChangeType(xmlDoc, typeof(T));
         string jsonText = JsonConvert.SerializeXmlNode(xdoc.DocumentElement);
         return jsonText;
