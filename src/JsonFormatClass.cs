@@ -104,7 +104,7 @@ class JsonFormatClass<T>
             responseText = "{item:" + responseText + "}";
         }
         responseText = "{items:" + responseText + "}";
-        XmlDocument xdoc = (XmlDocument)JsonConvert.DeserializeXmlNode(responseText);
+        XmlDocument xdoc = JsonConvert.DeserializeXmlNode(responseText);
         return xdoc;
     }
     private object getDataSetFromJson(WebResponse httpResponse)

@@ -221,7 +221,7 @@ class XMLFormatClass<T>
         }
         responseText = "{items:" + responseText + "}";
         // With no root name given, the single items property becomes the document element.
-        XmlDocument xdoc = (XmlDocument)JsonConvert.DeserializeXmlNode(responseText);
+        XmlDocument xdoc = JsonConvert.DeserializeXmlNode(responseText);
         return xdoc;
     }
     private object getJsonFromResponse(WebResponse httpResponse)
